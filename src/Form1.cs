@@ -358,6 +358,11 @@ namespace TestGwd
             isPlaying = false;
         }
 
+        private void btnStop_Click(object sender, EventArgs e)
+        {
+            stop();
+        }
+
         private void checkFast_CheckedChanged(object sender, EventArgs e)
         {
             // Nothing is sent before Form1_Load has connected.

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace TestGwd
+{
+    class MyTreeView : TreeView
+    {
+    }
+}
