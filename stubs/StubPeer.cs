@@ -6,7 +6,7 @@
 //
 // --delay MS  waits MS milliseconds before each answer (the time a step would take)
 // --fail N    answers the Nth step received with CMD_RES_FAIL
-// --drive     once connected, sends CMD_REQ_MINIMIZE then CMD_REQ_START_TEST
+// --drive     a second after connecting, sends CMD_REQ_MINIMIZE then CMD_REQ_START_TEST
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -42,6 +42,8 @@ namespace TestGwd
 
             if (drive)
             {
+                // A minimize that arrives before the window is shown is lost under Mono.
+                Thread.Sleep(1000);
                 send(socket, TestGwdCommand.CMD_REQ_MINIMIZE);
                 send(socket, TestGwdCommand.CMD_REQ_START_TEST);
             }
