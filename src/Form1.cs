@@ -29,6 +29,7 @@ namespace TestGwd
         int                 stepsAccumulated = 0;
         int                 stepsTotals     = 0;
         bool                isPlaying       = false;
+        Thread              threadPlay      = null;
         Dictionary<TestCaseItem, TreeNode> map = new Dictionary<TestCaseItem, TreeNode>();
         decimal                 loop = 1;
 
@@ -39,13 +40,16 @@ namespace TestGwd
 
         private void btnStart_Click(object sender, EventArgs e)
         {
+            // One run at a time: a Start, or the peer's start request, during a run does nothing.
+            if (threadPlay != null && threadPlay.IsAlive)
+                return;
+
             // Progress denominator: the step count of the whole tree, taken before the worker
-            // starts. Resetting stepsAccumulated restarts the percentage on each Start.
+            // starts.
             stepsTotals = rootTc.getSteps();
-            stepsAccumulated = 0;
             // play blocks up to 10 s per step on the semaphore, so the run is kept off the UI
             // thread.
-            Thread threadPlay = new Thread(threadRunTc);
+            threadPlay = new Thread(threadRunTc);
             threadPlay.Start();
         }
 
@@ -57,6 +61,8 @@ namespace TestGwd
             for(int i = 0; i < loop; i++)
             {
                 Console.Write(string.Format("Loop {0}/{1}\r\n", i + 1, loop));
+                // The percentage restarts on each pass.
+                stepsAccumulated = 0;
                 // Any exception, including the "Cancel" thrown by play after a fail reply, ends
                 // this pass and all remaining passes.
                 try
@@ -102,9 +108,9 @@ namespace TestGwd
             commandReceiveHandler = new AsyncCallback(handleCommandDataReceive);
 
  
-            // Starts empty with a maximum of 1. Each reply releases it once, and play waits on it
-            // once per step.
-            sema = new Semaphore(0, 1);
+            // Starts empty. Each reply releases it once, and play waits on it once per step, after
+            // dropping the releases of replies that came after their step timed out.
+            sema = new Semaphore(0, int.MaxValue);
 
             // Test cases live in a "test" folder two levels above the executable's folder.
             rootTc.load(System.AppDomain.CurrentDomain.BaseDirectory + "..\\..\\test");
@@ -248,7 +254,11 @@ namespace TestGwd
                 currentTc = item;
 
                 TreeNode node = map[item];
-                node.EnsureVisible();
+                // Controls are changed on the UI thread; play runs on its own thread.
+                Invoke((MethodInvoker)delegate
+                {
+                    node.EnsureVisible();
+                });
                  stepsTotal = item.getList().Count;
                  stepsCurrent = 0;
                 foreach (XElement element in item.getList())
@@ -258,22 +268,35 @@ namespace TestGwd
 
                     // Integer division first, then /10.0 keeps one decimal. For 7 of 30 steps:
                     // 7000/30 = 233, shown as 23.3 %.
-                    labelProgress.Text = "Progress : " + (stepsAccumulated * 1000 / stepsTotals / 10.0) + " %";
+                    Invoke((MethodInvoker)delegate
+                    {
+                        labelProgress.Text = "Progress : " + (stepsAccumulated * 1000 / stepsTotals / 10.0) + " %";
+                    });
 
                     currentStep = element;
                     node = map[item];
                     // The step counter stays in the node text until a success status restores the
                     // plain name.
-                    node.Text = string.Format("{0} ({1}/{2})", item.getName(), stepsCurrent, stepsTotal);
+                    Invoke((MethodInvoker)delegate
+                    {
+                        node.Text = string.Format("{0} ({1}/{2})", item.getName(), stepsCurrent, stepsTotal);
+                    });
 
+                    // Releases left by late replies must not answer this step.
+                    while (sema.WaitOne(0))
+                    {
+                    }
                     TestGwdCommand command = new TestGwdCommand(commandSock);
                     command.setCommand(TestGwdCommand.CMD_REQ_STEP);
                     // Each step is sent as the UTF-8 text of its XML element.
                     command.addData(System.Text.Encoding.UTF8.GetBytes(element.ToString()));
                     command.write();
-                    // A fail reply clears isPlaying before releasing, so the check below sees it
-                    // and cancels.
-                    sema.WaitOne(10000);
+                    // A step with no reply within 10 s ends the run. A fail reply clears isPlaying
+                    // before releasing, so the check below sees it and cancels.
+                    if (sema.WaitOne(10000) == false)
+                    {
+                        throw new Exception("Timeout");
+                    }
                     if (isPlaying == false)
                     {
                         throw new Exception("Cancel");
@@ -307,6 +330,9 @@ namespace TestGwd
                 // Returning here skips the re-arm, so no further replies are received.
                 return;
             }
+            // Zero bytes: the peer closed the connection, so receiving ends here too.
+            if (bytesReceived == 0)
+                return;
             
             TestGwdCommandPool commandPool = new TestGwdCommandPool(workObject.Buffer, bytesReceived);
 
@@ -336,7 +362,10 @@ namespace TestGwd
 
                 else if (command.getCommand() == TestGwdCommand.CMD_REQ_MINIMIZE)
                 {
-                    this.WindowState = FormWindowState.Minimized;
+                    Invoke((MethodInvoker)delegate
+                    {
+                        this.WindowState = FormWindowState.Minimized;
+                    });
                     Console.Write("minimized\r\n");
                 }
                 else if (command.getCommand() == TestGwdCommand.CMD_REQ_START_TEST)
@@ -382,6 +411,12 @@ namespace TestGwd
 
         private void PropertyChangeListener(Object oldValue, Object newValue)
         {
+            // Statuses are set on the play and socket threads; the node is changed on the UI thread.
+            if (InvokeRequired)
+            {
+                Invoke(new EventManager.PropertyChangeListener(PropertyChangeListener), oldValue, newValue);
+                return;
+            }
             // The changed item arrives as oldValue. It must already be in map, or the lookup
             // throws.
             TestCaseItem item = (TestCaseItem)oldValue;

@@ -201,13 +201,78 @@ public class Form1Tests : IClassFixture<FormFixture>
     [Fact]
     public void RunSendsEveryStepInOrderAndTurnsCasesBlue()
     {
+        Label progress = f.control<Label>("labelProgress");
+        bool offUiThread = false;
+        EventHandler changed = (s, e) => offUiThread |= progress.InvokeRequired;
         f.ui(() => f.nodes().ForEach(n => n.ForeColor = Color.Empty));
+        progress.TextChanged += changed;
+        start();
+        // A second Start during the run is ignored.
         start();
         Assert.Equal(FormFixture.STEPS, f.answerSteps(4));
         f.waitRunEnd();
+        progress.TextChanged -= changed;
         Assert.All(f.nodes(), n => Assert.Equal(Color.FromArgb(0, 0, 255), n.ForeColor));
-        Assert.Equal("Progress : 100 %", f.control<Label>("labelProgress").Text);
+        Assert.Equal("Progress : 100 %", progress.Text);
+        Assert.False(offUiThread);
         Assert.True(f.quiet());
+    }
+
+    [Fact]
+    public void StepWithoutReplyTimesOutAndLateRepliesAnswerNoLaterStep()
+    {
+        int timeouts = count("Stop play : Timeout");
+        f.ui(() => f.nodes().ForEach(n => n.ForeColor = Color.Empty));
+        start();
+        Assert.Equal(TestGwdCommand.CMD_REQ_STEP, f.receive().getCommand());
+        Assert.False(f.peer.Poll(11000000, SelectMode.SelectRead));
+        f.waitFor(() => count("Stop play : Timeout") == timeouts + 1);
+        Assert.Equal(Color.Empty, f.nodes()[1].ForeColor);
+
+        f.send(TestGwdCommand.CMD_RES_SUCCESS);
+        f.send(TestGwdCommand.CMD_RES_SUCCESS);
+        Thread.Sleep(500);
+        start();
+        Assert.Equal(TestGwdCommand.CMD_REQ_STEP, f.receive().getCommand());
+        Assert.True(f.quiet());
+        f.send(TestGwdCommand.CMD_RES_SUCCESS);
+        Assert.Equal(FormFixture.STEPS.Skip(1), f.answerSteps(3));
+        f.waitRunEnd();
+    }
+
+    [Fact]
+    public void ClosedConnectionEndsReceiving()
+    {
+        FieldInfo field = typeof(Form1).GetField("commandReceiveHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+        AsyncCallback handler = (AsyncCallback)field.GetValue(f.form);
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        socket.Connect(listener.LocalEndpoint);
+        listener.AcceptSocket().Close();
+        listener.Stop();
+        AsyncObject work = new AsyncObject(1024);
+        work.WorkingSocket = socket;
+        int receives = 0;
+        // Counts the form's receives on this connection; the form re-arms through the field.
+        field.SetValue(f.form, new AsyncCallback(ar =>
+        {
+            if (ar.AsyncState == work)
+                receives++;
+            handler(ar);
+        }));
+        try
+        {
+            socket.BeginReceive(work.Buffer, 0, work.Buffer.Length, 0, (AsyncCallback)field.GetValue(f.form), work);
+            f.waitFor(() => receives > 0);
+            Thread.Sleep(500);
+            Assert.Equal(1, receives);
+        }
+        finally
+        {
+            field.SetValue(f.form, handler);
+            socket.Close();
+        }
     }
 
     [Fact]
@@ -268,9 +333,14 @@ public class Form1Tests : IClassFixture<FormFixture>
     [Fact]
     public void PeerDrivenModeRunsMinimizedAndAsksToExit()
     {
+        int minimized = count("minimized");
         try
         {
+            // Throws on a control changed off the UI thread, while the minimize is handled.
+            Control.CheckForIllegalCrossThreadCalls = true;
             f.send(TestGwdCommand.CMD_REQ_MINIMIZE);
+            f.waitFor(() => count("minimized") == minimized + 1);
+            Control.CheckForIllegalCrossThreadCalls = false;
             f.send(TestGwdCommand.CMD_REQ_START_TEST);
             // The window manager reports the minimized state a moment later.
             f.waitFor(() => f.form.WindowState == FormWindowState.Minimized);
@@ -279,6 +349,7 @@ public class Form1Tests : IClassFixture<FormFixture>
         }
         finally
         {
+            Control.CheckForIllegalCrossThreadCalls = false;
             f.ui(() => f.form.WindowState = FormWindowState.Normal);
         }
     }
