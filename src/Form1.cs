@@ -185,8 +185,8 @@ namespace TestGwd
             item.Checked = bChecked;
 
             // Every node must carry a TestCaseItem in Tag, or the next line throws.
-            var bbb = item.Tag as TestCaseItem;
-            bbb.setSelect(bChecked);
+            var tcItem = item.Tag as TestCaseItem;
+            tcItem.setSelect(bChecked);
 
             foreach (TreeNode childItem in item.Nodes)
             {
@@ -217,8 +217,8 @@ namespace TestGwd
             {
                 parent.Checked = bChecked;
 
-                var bbb = parent.Tag as TestCaseItem;
-                bbb.setSelect(bChecked);
+                var tcItem = parent.Tag as TestCaseItem;
+                tcItem.setSelect(bChecked);
             }
             else
             {
@@ -226,8 +226,8 @@ namespace TestGwd
                 {
                     parent.Checked = bChecked;
                     
-                    var bbb = parent.Tag as TestCaseItem;
-                    bbb.setSelect(bChecked);
+                    var tcItem = parent.Tag as TestCaseItem;
+                    tcItem.setSelect(bChecked);
                 }
 
             }
