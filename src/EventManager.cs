@@ -5,7 +5,7 @@ namespace TestGwd
 {
     class EventManager
     {
-        public const string TEST_CASE_STATUS_CHNAGED = "TEST_CASE_STATUS_CHNAGED";
+        public const string TEST_CASE_STATUS_CHANGED = "TEST_CASE_STATUS_CHANGED";
 
         public static readonly EventManager INSTANCE = new EventManager();
 

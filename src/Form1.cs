@@ -150,7 +150,7 @@ namespace TestGwd
                 commandReceiveHandler, (object)commandObj);
 
 
-            EventManager.INSTANCE.addPropertyChangeListener(EventManager.TEST_CASE_STATUS_CHNAGED,
+            EventManager.INSTANCE.addPropertyChangeListener(EventManager.TEST_CASE_STATUS_CHANGED,
                 new EventManager.PropertyChangeListener(PropertyChangeListener));
 
         }

@@ -68,7 +68,7 @@ namespace TestGwd
         public void setStatus(int status)
         {
             this.status = status;
-            EventManager.INSTANCE.firePropertyChange(EventManager.TEST_CASE_STATUS_CHNAGED, this, status);
+            EventManager.INSTANCE.firePropertyChange(EventManager.TEST_CASE_STATUS_CHANGED, this, status);
         }
 
         public List<XElement> getList()
