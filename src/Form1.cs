@@ -127,8 +127,7 @@ namespace TestGwd
             IPAddress ipAddress = ipHostInfo.AddressList[0];
             foreach (IPAddress ip in ipHostInfo.AddressList)
             {
-                AddressFamily fam = ip.AddressFamily;
-                if (fam == AddressFamily.InterNetwork)
+                if (ip.AddressFamily == AddressFamily.InterNetwork)
                 {
                     ipAddress = ip;
                     break;
@@ -146,8 +145,8 @@ namespace TestGwd
             AsyncObject commandObj = new AsyncObject(1024);
             commandObj.WorkingSocket = commandSock;
 
-            commandSock.BeginReceive(commandObj.Buffer, 0, commandObj.Buffer.Length, 0,
-                commandReceiveHandler, (object)commandObj);
+            commandSock.BeginReceive(commandObj.Buffer, 0, commandObj.Buffer.Length, SocketFlags.None,
+                commandReceiveHandler, commandObj);
 
 
             EventManager.INSTANCE.addPropertyChangeListener(EventManager.TEST_CASE_STATUS_CHANGED,
@@ -378,8 +377,8 @@ namespace TestGwd
                 command = commandPool.getNextCommand();
             }
 
-            workObject.WorkingSocket.BeginReceive(workObject.Buffer, 0, workObject.Buffer.Length, 0,
-                    commandReceiveHandler, (Object)workObject);
+            workObject.WorkingSocket.BeginReceive(workObject.Buffer, 0, workObject.Buffer.Length, SocketFlags.None,
+                    commandReceiveHandler, workObject);
         }
         
         private void stop()
