@@ -263,7 +263,7 @@ public class Form1Tests : IClassFixture<FormFixture>
         }));
         try
         {
-            socket.BeginReceive(work.Buffer, 0, work.Buffer.Length, 0, (AsyncCallback)field.GetValue(f.form), work);
+            socket.BeginReceive(work.Buffer, 0, work.Buffer.Length, SocketFlags.None, (AsyncCallback)field.GetValue(f.form), work);
             f.waitFor(() => receives > 0);
             Thread.Sleep(500);
             Assert.Equal(1, receives);
